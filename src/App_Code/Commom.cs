@@ -1,0 +1,6 @@
+/// <summary>
+/// The site's shared helpers. The class list report constructs one and calls none yet.
+/// </summary>
+public class Commom
+{
+}
