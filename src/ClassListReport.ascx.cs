@@ -441,6 +441,10 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
         if (fi != null)
         {
             Extension ext = fi.GetValue(extension) as Extension;
+            if (ext != null)
+            {
+                ext.Visible = false;
+            }
         }
     }
 
