@@ -562,9 +562,8 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
                     return;
                 }
 
-                // Central stream "0" is its placeholder, yet it passes this check because only
-                // empty is tested.
-                if (string.IsNullOrEmpty(ddlCentralStream.SelectedValue))
+                // Central stream "0" is its placeholder, not "All", so it is rejected as well as empty.
+                if (string.IsNullOrEmpty(ddlCentralStream.SelectedValue) || ddlCentralStream.SelectedValue == "0")
                 {
                     ScriptManager.RegisterClientScriptBlock(this.Page, this.Page.GetType(), Guid.NewGuid().ToString(), "$(document).ready(function () {{ MsgAlert('','Select Central Stream','error'); }});", true);
                     return;
