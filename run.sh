@@ -42,8 +42,9 @@ http {
     }
 }
 CONF
-[ -f .run/nginx.pid ] && nginx -c "$root/.run/nginx.conf" -s stop 2>/dev/null || true
-pkill -f "fastcgi-mono-server4.*$root/src" || true
+# A site started before, from this checkout or another, gives up its ports.
+pkill -f "nginx -c .*/.run/nginx.conf" || true
+pkill -f "fastcgi-mono-server4 --applications" || true
 sleep 1
 nohup fastcgi-mono-server4 --applications=/:$root/src --socket=tcp:127.0.0.1:9000 >.run/fastcgi.log 2>&1 &
 nginx -c "$root/.run/nginx.conf"
