@@ -44,7 +44,7 @@ http {
 CONF
 # A site started before, from this checkout or another, gives up its ports.
 pkill -f "nginx -c .*/.run/nginx.conf" || true
-pkill -f "fastcgi-mono-server4 --applications" || true
+pkill -f "fastcgi-mono-server4.exe --applications" || true
 sleep 1
 nohup fastcgi-mono-server4 --applications=/:$root/src --socket=tcp:127.0.0.1:9000 >.run/fastcgi.log 2>&1 &
 nginx -c "$root/.run/nginx.conf"
