@@ -5,11 +5,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 root=$PWD
+export DEBIAN_FRONTEND=noninteractive
 need="mono-devel mono-fastcgi-server4 nginx-light mariadb-server libjs-jquery"
-if ! dpkg -s $need >/dev/null 2>&1; then
-    apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null
-fi
+apt-get install -y -qq $need >/dev/null || { apt-get update -qq && apt-get install -y -qq $need >/dev/null; }
 
 dotnet build stubs/SqlHelper -o src/Bin -v q -nologo
 dotnet build stubs/ReportViewer -o src/Bin -v q -nologo
