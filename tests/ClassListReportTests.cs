@@ -5,10 +5,17 @@ using Xunit;
 // Each test signs in afresh and drives the report page at http://127.0.0.1:8080/ as a person would.
 public class ClassListReportTests : IClassFixture<Rows>
 {
-    const string NoReport = "Report server:";
+    // The first line of a shown report.
+    const string ReportShown = "Report server:";
 
     static void Has(Browser page, string list, params string[] values) =>
         Assert.Superset(values.ToHashSet(), page.Options(list).ToHashSet());
+
+    static void ShowsMessageAndReportShown(Browser page, string message)
+    {
+        Assert.Contains("MsgAlert('','" + message + "','error')", page.Html);
+        Assert.DoesNotContain(ReportShown, page.Html);
+    }
 
     // Under CS, university Test University A, central stream TC1 and its semester chosen.
     static async Task<Browser> CentralStreamChosen()
@@ -97,7 +104,7 @@ public class ClassListReportTests : IClassFixture<Rows>
         Assert.Empty(page.Options("ddlStream"));
         Assert.Equal("0", page.Selected("ddlUniversity"));
         Has(page, "ddlCentralStream", "0", "9023", "9025");
-        Assert.DoesNotContain(NoReport, page.Html);
+        Assert.DoesNotContain(ReportShown, page.Html);
     }
 
     [Fact]
@@ -120,12 +127,11 @@ public class ClassListReportTests : IClassFixture<Rows>
     }
 
     [Fact]
-    public async Task SubmitWithoutSemesterShowsItsMessageAndNoReport()
+    public async Task SubmitWithoutSemesterShowsItsMessageAndReportShown()
     {
         var page = await Browser.SignIn();
         await page.Post("btnSubmit");
-        Assert.Contains("MsgAlert('','Select Semester','error')", page.Html);
-        Assert.DoesNotContain(NoReport, page.Html);
+        ShowsMessageAndReportShown(page, "Select Semester");
     }
 
     [Fact]
@@ -134,8 +140,7 @@ public class ClassListReportTests : IClassFixture<Rows>
         var page = await CentralStreamChosen();
         await page.Post("ddlDepartment", ("ddlSemester", "9033"), ("ddlDepartment", "9011"));
         await page.Post("btnSubmit");
-        Assert.Contains("MsgAlert('','Select Central Stream','error')", page.Html);
-        Assert.DoesNotContain(NoReport, page.Html);
+        ShowsMessageAndReportShown(page, "Select Central Stream");
     }
 
     [Fact]
@@ -146,7 +151,7 @@ public class ClassListReportTests : IClassFixture<Rows>
         foreach (string list in new[] { "ddlAcademicYear", "ddlUniversity", "ddlDepartment", "ddlStream", "ddlSemester" })
             Assert.Equal(page.Options(list)[0], page.Selected(list));
         Assert.DoesNotContain("checked=\"checked\"", page.Html);
-        Assert.DoesNotContain(NoReport, page.Html);
+        Assert.DoesNotContain(ReportShown, page.Html);
     }
 
     [Fact]
