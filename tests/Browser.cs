@@ -42,10 +42,11 @@ public class Browser
             form[select.Groups[1].Value] = Selected(select.Groups[1].Value);
         foreach (var (id, value) in changes)
             form[Name(id)] = value;
-        if (Html.Contains("type=\"submit\" name=\"" + Name(target) + "\""))
-            form[Name(target)] = "pressed";
+        string name = Name(target);
+        if (Html.Contains("type=\"submit\" name=\"" + name + "\""))
+            form[name] = "pressed";
         else
-            form["__EVENTTARGET"] = Name(target);
+            form["__EVENTTARGET"] = name;
         await Load(await http.PostAsync(Url, new FormUrlEncodedContent(form)));
     }
 

@@ -11,7 +11,7 @@ public class ClassListReportTests : IClassFixture<Rows>
     static void Has(Browser page, string list, params string[] values) =>
         Assert.Superset(values.ToHashSet(), page.Options(list).ToHashSet());
 
-    static void ShowsMessageAndReportShown(Browser page, string message)
+    static void ShowsMessageAndNoReport(Browser page, string message)
     {
         Assert.Contains("MsgAlert('','" + message + "','error')", page.Html);
         Assert.DoesNotContain(ReportShown, page.Html);
@@ -127,11 +127,11 @@ public class ClassListReportTests : IClassFixture<Rows>
     }
 
     [Fact]
-    public async Task SubmitWithoutSemesterShowsItsMessageAndReportShown()
+    public async Task SubmitWithoutSemesterShowsItsMessageAndNoReport()
     {
         var page = await Browser.SignIn();
         await page.Post("btnSubmit");
-        ShowsMessageAndReportShown(page, "Select Semester");
+        ShowsMessageAndNoReport(page, "Select Semester");
     }
 
     [Fact]
@@ -140,7 +140,7 @@ public class ClassListReportTests : IClassFixture<Rows>
         var page = await CentralStreamChosen();
         await page.Post("ddlDepartment", ("ddlSemester", "9033"), ("ddlDepartment", "9011"));
         await page.Post("btnSubmit");
-        ShowsMessageAndReportShown(page, "Select Central Stream");
+        ShowsMessageAndNoReport(page, "Select Central Stream");
     }
 
     [Fact]
