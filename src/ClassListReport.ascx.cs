@@ -455,8 +455,11 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
         // Index 0 is "All" for university, department and stream, and the placeholder for
         // semester.
         ddlAcademicYear.SelectedIndex = 0;
-        ddlDepartment.SelectedIndex = 0;
         ddlUniversity.SelectedIndex = 0;
+        // The department, stream, central stream and semester lists are bound again for "All",
+        // before a set index of theirs would pick that item out of the fresh rows.
+        BindDepartment();
+        ddlDepartment.SelectedIndex = 0;
         ddlStream.SelectedIndex = 0;
         ddlSemester.SelectedIndex = 0;
         Chkcancled.Checked = false;

@@ -150,6 +150,8 @@ public class ClassListReportTests : IClassFixture<Rows>
         await page.Post("btnClear");
         foreach (string list in new[] { "ddlAcademicYear", "ddlUniversity", "ddlDepartment", "ddlStream", "ddlSemester" })
             Assert.Equal(page.Options(list)[0], page.Selected(list));
+        Has(page, "ddlDepartment", "9011", "9012");
+        Has(page, "ddlStream", "9021", "9024");
         Assert.DoesNotContain("checked=\"checked\"", page.Html);
         Assert.DoesNotContain(ReportShown, page.Html);
     }
