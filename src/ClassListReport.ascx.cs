@@ -602,7 +602,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
         }
         catch(Exception ex)
         {
-
+            ScriptManager.RegisterClientScriptBlock(this.Page, this.Page.GetType(), Guid.NewGuid().ToString(), "$(document).ready(function () {{ MsgAlert('','Report could not be shown','error'); }});", true);
         }
     }
 }
