@@ -32,7 +32,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
         // postbacks.
         if (!IsPostBack)
         {            
-            BindLecturer();
+            BindLists();
         }
     }
 
@@ -147,7 +147,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
     }
 
 
-    private void BindLecturer()
+    private void BindLists()
     {
         ddlUniversity.Items.Clear();
         ddlUniversity.DataSource = SelectUniversity();
@@ -369,7 +369,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
             dvStream.Visible = true;
         }
 
-        // Placeholders are set first; BindLecturer below rebinds the university, year and
+        // Placeholders are set first; BindLists below rebinds the university, year and
         // department chain from scratch.
         ddlDepartment.Items.Clear();
         ddlDepartment.Items.Insert(0, new ListItem("Select", "0"));
@@ -388,7 +388,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
             ddlStream.Items.Clear();
             ddlStream.Items.Insert(0, new ListItem("Select Stream", "0"));
         }
-            BindLecturer();
+            BindLists();
     }
     protected void ddlStream_SelectedIndexChanged(object sender, EventArgs e)
     {
