@@ -128,14 +128,14 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
         }
     }
 
-    public DataTable SelectSemester(string empstream)
+    public DataTable SelectSemester(string streamIds)
     {
         try
         {
             List<SqlParameter> parms = new List<SqlParameter>();
 
             parms.Add(new SqlParameter("@flag", "SelectMBAMCASemester"));
-            parms.Add(new SqlParameter("@Stream", empstream));
+            parms.Add(new SqlParameter("@Stream", streamIds));
             DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
 
             return dt;
@@ -473,8 +473,8 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
     {
         try
         {
-            string intAcademicYear = ddlAcademicYear.SelectedValue != null ? ddlAcademicYear.SelectedValue.ToString() : "";            
-            string intSemester = ddlSemester.SelectedValue != null ? ddlSemester.SelectedValue.ToString() : "";
+            string academicYear = ddlAcademicYear.SelectedValue != null ? ddlAcademicYear.SelectedValue.ToString() : "";            
+            string semesterId = ddlSemester.SelectedValue != null ? ddlSemester.SelectedValue.ToString() : "";
             
             List<Microsoft.Reporting.WebForms.ReportParameter> parms = new List<Microsoft.Reporting.WebForms.ReportParameter>();
             
@@ -538,8 +538,8 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
                 parms = new List<Microsoft.Reporting.WebForms.ReportParameter>();
                 parms.Add(new ReportParameter("StreamID", StreamIds));
-                parms.Add(new ReportParameter("SemesterID", intSemester));
-                parms.Add(new ReportParameter("AcademicYear", intAcademicYear));
+                parms.Add(new ReportParameter("SemesterID", semesterId));
+                parms.Add(new ReportParameter("AcademicYear", academicYear));
                 // IsCancel "1" asks the report to include cancelled admissions; "0" leaves them
                 // out.
                 if(Chkcancled.Checked)
@@ -582,10 +582,10 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
                 ReportViewer1.ServerReport.ReportPath = ConfigurationManager.AppSettings["WelbeNiaReports"].ToString() + "SubjectwiseAssignStudentList";
 
                 parms = new List<Microsoft.Reporting.WebForms.ReportParameter>();
-                parms.Add(new ReportParameter("AcademicYear", intAcademicYear));                
+                parms.Add(new ReportParameter("AcademicYear", academicYear));                
                 // Only one central stream id is sent; there is no "All" expansion for this report.
                 parms.Add(new ReportParameter("CentralStreamID", ddlCentralStream.SelectedValue));
-                parms.Add(new ReportParameter("SemesterID", intSemester));
+                parms.Add(new ReportParameter("SemesterID", semesterId));
                 // The university goes to the report as its display text, not its id; with "All"
                 // selected the text "All" is sent.
                 parms.Add(new ReportParameter("University", ddlUniversity.SelectedItem.Text));
