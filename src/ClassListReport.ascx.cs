@@ -46,9 +46,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
             // Any exception is swallowed and null is returned; binding a dropdown to null leaves
             // only the item inserted after DataBind.
-            DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
-
-            return dt;
+            return SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
         }
         catch (Exception ex)
         {
@@ -64,9 +62,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
             parms.Add(new SqlParameter("@flag", "SelectMBAMCADept"));
             parms.Add(new SqlParameter("@UnivId", universityID));
-            DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
-
-            return dt;
+            return SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
         }
         catch (Exception ex)
         {
@@ -82,9 +78,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
             parms.Add(new SqlParameter("@flag", "SelectMBAMCAUni"));
 
-            DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
-
-            return dt;
+            return SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
         }
         catch (Exception ex)
         {
@@ -100,9 +94,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
             parms.Add(new SqlParameter("@flag", "SelectMBAMCAStream"));
             parms.Add(new SqlParameter("@DeptId", DeptId));
-            DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
-
-            return dt;
+            return SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
         }
         catch (Exception ex)
         {
@@ -118,9 +110,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
             parms.Add(new SqlParameter("@flag", "SelectMBAMCACentralStream"));
             parms.Add(new SqlParameter("@DeptId", DeptId));
-            DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
-
-            return dt;
+            return SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
         }
         catch (Exception ex)
         {
@@ -136,9 +126,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
             parms.Add(new SqlParameter("@flag", "SelectMBAMCASemester"));
             parms.Add(new SqlParameter("@Stream", streamIds));
-            DataTable dt = SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
-
-            return dt;
+            return SqlHelper.ExecuteDataset(oCon, CommandType.StoredProcedure, "WelbeNia..SPClassWiseReport", parms.ToArray()).Tables[0];
         }
         catch (Exception ex)
         {
@@ -473,8 +461,8 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
     {
         try
         {
-            string academicYear = ddlAcademicYear.SelectedValue != null ? ddlAcademicYear.SelectedValue.ToString() : "";            
-            string semesterId = ddlSemester.SelectedValue != null ? ddlSemester.SelectedValue.ToString() : "";
+            string academicYear = ddlAcademicYear.SelectedValue != null ? ddlAcademicYear.SelectedValue : "";            
+            string semesterId = ddlSemester.SelectedValue != null ? ddlSemester.SelectedValue : "";
             
             List<Microsoft.Reporting.WebForms.ReportParameter> parms = new List<Microsoft.Reporting.WebForms.ReportParameter>();
             
@@ -518,7 +506,7 @@ public partial class Controls_ClassListReport : System.Web.UI.UserControl
 
                 // The value from this line is always replaced below when SelectedValue is
                 // non-null. "0" becomes every stream id, as in BindStream.
-                string StreamIds = ddlStream.SelectedValue != null ? ddlStream.SelectedValue.ToString() : "";
+                string StreamIds = ddlStream.SelectedValue != null ? ddlStream.SelectedValue : "";
                 if (ddlStream.SelectedValue != null)
                 {
                     if(ddlStream.SelectedValue == "0")
